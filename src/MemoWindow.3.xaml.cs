@@ -8,7 +8,6 @@ using ezmemo.Service;
 using Fenravik.Core;
 using Fenravik.Core.Enums;
 using Fenravik.Core.Wpf;
-using Fenravik.Core.Wpf.TextFormat;
 using StickerMemoApp.Data;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -23,7 +22,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using static FlickMemoApp.Common.Utils;
 using TriggerSourceEnum = Fenravik.Core.Enums.TriggerSourceEnum;
 using Window = System.Windows.Window;
 using Cursors = System.Windows.Input.Cursors;
@@ -31,9 +29,8 @@ using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Image = System.Windows.Controls.Image;
 using Color = System.Windows.Media.Color;
-using ClipboardItem = FlickMemoApp.Common.ClipboardItem;
 using FontFamily = System.Windows.Media.FontFamily;
-using FontSizeConverter = System.Windows.Media.FontSizeConverter;
+using FontSizeConverter = System.Windows.FontSizeConverter;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using ezmemo.Extensions;
 
@@ -417,6 +414,7 @@ namespace ezmemo
                             UpdateFormattingButtonStates();
                         }
                     }
+                    Dispatcher.BeginInvoke(new Action(() => _isCheckboxProcessing = false), DispatcherPriority.ApplicationIdle);
                 };
 
                 var checkboxInline = new InlineUIContainer(checkboxButton)

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using ezmemo.Base;
 using ezmemo.CustomView;
 using ezmemo.Enums;
 using ezmemo.Extensions;
@@ -8,10 +7,6 @@ using ezmemo.Models;
 using ezmemo.Properties;
 using StickerMemoApp.Data;
 using Fenravik.Core.LoginKit.Controllers;
-using Fenravik.Core.LoginKit.Options;
-using Fenravik.Core.Option;
-using Fenravik.Core.Supabases;
-using Fenravik.Core.Wpf.Controllers;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -34,12 +29,7 @@ using MenuItem = System.Windows.Controls.MenuItem;
 using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using Size = System.Windows.Size;
 using TextBox = System.Windows.Controls.TextBox;
-using SQLitePCL;
-using elrarix.eztalk;
-using Fenravik.Core.Logging;
 using System.Windows.Forms;
-using Fenravik.Core.Wpf.Helpers;
-using Fenravik.Core.Wpf.Extensions;
 using Clipboard = System.Windows.Clipboard;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -47,7 +37,6 @@ using System.Windows.Media.Effects;
 using Fenravik.Core.Wpf.Enums;
 using ezmemo.CustomControls;
 using System.Net.Mail;
-using Github.EdsStyle.WPF;
 using System.Windows.Threading;
 #pragma warning disable CS8602
 #pragma warning disable CS8604

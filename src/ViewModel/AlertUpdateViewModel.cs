@@ -205,15 +205,9 @@ namespace ezmemo.ViewModel
         #endregion
 
         #region Notify
-        /// <summary>
-        /// Declared with new, so OnPropertyChanged and SetProperty here raise this event rather
-        /// than the one ObservableObject declares.
-        /// </summary>
-        public new event PropertyChangedEventHandler PropertyChanged;
-
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            base.OnPropertyChanged(propertyName);
         }
 
         /// <summary>

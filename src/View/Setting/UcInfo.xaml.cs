@@ -18,7 +18,6 @@ using System.Diagnostics.Eventing.Reader;
 using ezmemo.Models;
 using ezmemo.ViewModel;
 using ezmemo.Helper;
-using ezmemo.Utils;
 using Fenravik.Core.Enums;
 using System.Windows.Threading;
 
