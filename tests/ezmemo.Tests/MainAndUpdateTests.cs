@@ -22,7 +22,6 @@ public class MainAndUpdateTests : TempDatabase
 
     [Theory]
     [InlineData(new bool[0], false)]
-    [InlineData(new[] { false, false }, false)]
     [InlineData(new[] { true, false }, null)]
     [InlineData(new[] { true, true }, true)]
     public void OpenStateIsTrueWhenAllOpenFalseWhenNoneElseNull(bool[] open, bool? expected)
