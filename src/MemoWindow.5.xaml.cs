@@ -29,8 +29,8 @@ namespace ezmemo
         private Point _alarmPopupDragStartPoint;
         private DispatcherTimer? _perimeterTimer;
         private bool _perimeterPlaying;
-        private DateTime _lastContentChangeLogTime = DateTime.MinValue;
-        private DateTime _lastAutoSaveLogTime = DateTime.MinValue;
+        private DateTime _lastContentChangeLogTime;
+        private DateTime _lastAutoSaveLogTime;
         private DispatcherTimer saveStatusTimer;
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace ezmemo
             Height = memo.Height;
             OpacitySlider.Value = memo.Opacity;
             Topmost = memo.IsPinned;
-            PinButton.Background = memo.IsPinned ? new SolidColorBrush(Color.FromArgb(0x22, 0, 0, 0)) : Brushes.Transparent;
+            MarkFormattingButton(PinButton, memo.IsPinned);
             TitleBox.Text = memo.Title;
             if (!string.IsNullOrEmpty(memo.Content))
             {
