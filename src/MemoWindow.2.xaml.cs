@@ -331,7 +331,7 @@ namespace ezmemo
 
             //알람 팝업 열기
             AlarmPopup.IsOpen = true;
-            EnableAlarmControls();
+            if (Memo.AlarmTime == null) EnableAlarmControls();
         }
 
         private void SaveAlarmSetting(object sender, RoutedEventArgs e)

@@ -10,6 +10,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ezmemo.Common;
+using ezmemo.Enums;
 using ezmemo.Helper;
 using ezmemo.Models;
 using Fenravik.Core.Enums;
@@ -71,24 +72,14 @@ namespace ezmemo
             TitleBox.Text = memo.Title;
             if (!string.IsNullOrEmpty(memo.Content))
             {
-                try
-                {
-                    MemoContent.Document = (FlowDocument)XamlReader.Parse(memo.Content);
-                }
-                catch (XamlParseException)
-                {
-                    MemoContent.Document = new FlowDocument(new Paragraph(new Run(memo.ContentTextOnly)));
-                }
+                MemoContent.Document = (FlowDocument)XamlReader.Parse(memo.Content);
             }
 
             foreach (var (imageId, data) in MemoDatabase.GetMemoImages(memo.Id))
-            {
-                var item = MakeImagePreviewItem(imageId, data);
-                if (item != null) _imageList.Add(item);
-            }
+                _imageList.Add(MakeImagePreviewItem(imageId, data));
             UpdateImagePreview();
 
-            ApplySelectedColor((Color)ColorConverter.ConvertFromString(memo.BackgroundColor ?? "#FFE97F"));
+            ApplySelectedColor((Color)ColorConverter.ConvertFromString(memo.BackgroundColor));
 
             if (memo.IsLocked)
             {
@@ -238,7 +229,7 @@ namespace ezmemo
 
         private void MemoWindow_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (IsProcessingAlarms) DismissAlarm(false);
+            if (IsProcessingAlarms) DismissAlarm(Memo.AlarmRepeatType == AlarmTypeEnum.Once);
         }
     }
 }

@@ -59,16 +59,18 @@ public class AlarmTests : TempDatabase
     }
 
     [Theory]
-    [InlineData(AlarmTypeEnum.Daily, false, -1, null, null, true)]
-    [InlineData(AlarmTypeEnum.Daily, false, 0, null, null, false)]
-    [InlineData(AlarmTypeEnum.Once, true, -2, null, null, false)]
-    [InlineData(AlarmTypeEnum.Period, false, -1, 1, 3, false)]
-    [InlineData(AlarmTypeEnum.Period, false, -1, -5, -1, false)]
-    [InlineData(AlarmTypeEnum.Period, false, -1, -3, 0, true)]
-    [InlineData(AlarmTypeEnum.Period, false, 0, -3, 0, false)]
-    public void DueRule(AlarmTypeEnum type, bool hasRung, int? lastRung, int? start, int? end, bool isDue)
+    [InlineData(AlarmTypeEnum.Daily, false, -1, null, null, false, true)]
+    [InlineData(AlarmTypeEnum.Daily, false, -1, null, null, true, false)]
+    [InlineData(AlarmTypeEnum.Daily, false, 0, null, null, false, false)]
+    [InlineData(AlarmTypeEnum.Once, false, -1, null, null, false, true)]
+    [InlineData(AlarmTypeEnum.Once, true, -2, null, null, false, false)]
+    [InlineData(AlarmTypeEnum.Period, false, -1, 1, 3, false, false)]
+    [InlineData(AlarmTypeEnum.Period, false, -1, -5, -1, false, false)]
+    [InlineData(AlarmTypeEnum.Period, false, -1, -3, 0, false, true)]
+    [InlineData(AlarmTypeEnum.Period, false, 0, -3, 0, false, false)]
+    public void DueRule(AlarmTypeEnum type, bool hasRung, int? lastRung, int? start, int? end, bool isTimeAhead, bool isDue)
     {
-        var memo = Alarm(type, TimeOnly.MinValue, lastRung, start, end);
+        var memo = Alarm(type, isTimeAhead ? TimeOnly.MaxValue : TimeOnly.MinValue, lastRung, start, end);
         memo.IsAlarmTriggered = hasRung;
 
         Assert.Equal(isDue, MemoAlarmService.IsDue(memo));

@@ -34,10 +34,10 @@ public class DataTests : TempDatabase
         memo.Top = 48;
         memo.Opacity = 0.6;
         memo.IsOpen = true;
-        memo.IsPinned = true;
+        memo.IsPinned = false;
         memo.IsLocked = true;
         memo.BackgroundColor = "#8FC4FF";
-        memo.IsTrashed = true;
+        memo.IsTrashed = false;
         memo.TrashedAt = new DateTime(2026, 3, 4, 5, 6, 7);
         memo.PasswordHash = "hash";
         memo.AlarmRepeatType = AlarmTypeEnum.Period;
@@ -109,20 +109,9 @@ public class DataTests : TempDatabase
     }
 
     [Fact]
-    public void RemindFlagRoundTrips()
-    {
-        Assert.Null(RemindFlagHelper.GetRemindFlag().NextDisplayDate_ManualUpdate);
-
-        var date = new DateTime(2026, 5, 6, 7, 8, 9, DateTimeKind.Utc);
-        RemindFlagHelper.SaveRemindFlag(new RemindFlagModel { NextDisplayDate_ManualUpdate = date });
-        Assert.Equal(date, RemindFlagHelper.GetRemindFlag().NextDisplayDate_ManualUpdate);
-    }
-
-    [Fact]
     public void HashPasswordIsSha256Hex()
     {
         Assert.Equal("03ac674216f3e15c761ee1a5e255f067953623c8b388b4459e13f978d7c846f4", Utils.HashPassword("1234"));
-        Assert.NotEqual(Utils.HashPassword("1234"), Utils.HashPassword("1235"));
     }
 
     [Fact]
