@@ -143,7 +143,13 @@ namespace ezmemo
             {
                 MemoHelper.UpdateMemo(Memo);
             }
-            catch { }
+            catch
+            {
+                // 저장하지 못한 고정 상태는 되돌린다
+                Memo.IsPinned = !Memo.IsPinned;
+                Topmost = Memo.IsPinned;
+                MarkFormattingButton(PinButton, Memo.IsPinned);
+            }
         }
         /// <summary>
         /// 열려 있는 팝업 닫기
@@ -457,12 +463,13 @@ namespace ezmemo
                             WindowStartupLocation = WindowStartupLocation.CenterOwner
                         };
                         limitMessageBox.ShowDialog();
-                        return;
+                        break;
                     }
 
                     var fileBytes = File.ReadAllBytes(filePath);
-                    int imageId = MemoDatabase.InsertMemoImage(MemoId, fileBytes);
-                    var previewItem = MakeImagePreviewItem(imageId, fileBytes);
+                    var previewItem = MakeImagePreviewItem(0, fileBytes);
+                    if (previewItem == null) continue;
+                    previewItem.ImageId = MemoDatabase.InsertMemoImage(MemoId, fileBytes);
                     _imageList.Add(previewItem);
                 }
                 UpdateImagePreview();

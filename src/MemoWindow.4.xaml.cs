@@ -142,12 +142,13 @@ namespace ezmemo
                                     WindowStartupLocation = WindowStartupLocation.CenterOwner
                                 };
                                 messageBox.ShowDialog();
-                                return;
+                                break;
                             }
                             
                             var fileData = File.ReadAllBytes(file);
-                            int newImageId = MemoDatabase.InsertMemoImage(MemoId, fileData);
-                            var imageItem = MakeImagePreviewItem(newImageId, fileData);
+                            var imageItem = MakeImagePreviewItem(0, fileData);
+                            if (imageItem == null) continue;
+                            imageItem.ImageId = MemoDatabase.InsertMemoImage(MemoId, fileData);
                             _imageList.Add(imageItem);
                         }
                     }

@@ -196,6 +196,7 @@ public partial class MemoWindow : Window
 
         if (password != passwordConfirm)
         {
+            PasswordMismatchMessage.Text = Properties.Resources.Validation_PasswordMismatch;
             PasswordMismatchMessage.Visibility = Visibility.Visible;
             return;
         }

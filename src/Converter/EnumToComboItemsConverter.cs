@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -25,7 +26,7 @@ namespace ezmemo.Converter
             List<ValueDescModel> list = new List<ValueDescModel>( );
             foreach ( var item in Enum.GetValues( type ) )
             {
-                if ( parameter == null || parameter.ToString( ).Contains( item.ToString( )) == false )
+                if ( parameter == null || Regex.Split( parameter.ToString( )!, @"\W+" ).Contains( item.ToString( )) == false )
                 {
                     var descKey = $"{type.Name}_{item}";
                     var description = Properties.Resources.ResourceManager.GetString( descKey ) ?? item.ToString() ;

@@ -2,8 +2,8 @@
  * Backs an update prompt that shows the current and latest versions with release notes. Update
  * starts the installer elevated and waits for a global named mutex to appear and then disappear.
  * It then checks the installer's exit state and routes every failure to UpdateFail, which shows a
- * failure message for three seconds. Next stores the next reminder date and raises EventClose so
- * the view can close.
+ * failure message for three seconds; a successful update raises EventClose. Next stores the next
+ * reminder date and raises EventClose so the view can close.
  */
 using System;
 using System.ComponentModel;
@@ -102,7 +102,7 @@ namespace ezmemo.ViewModel
         {
             LoadingInstallMessage = ezmemo.Properties.Resources.Update_Starting;
             IsLoading = true;
-            System.Threading.Thread.Sleep(300);
+            await Task.Delay(300);
 
             try
             {
@@ -150,9 +150,6 @@ namespace ezmemo.ViewModel
                     if (process.HasExited == false)
                     {
                         UpdateFail();
-                        // UpdateFail only starts its message and returns at its first await, so
-                        // this app terminates itself right away.
-                        Process.GetCurrentProcess().Kill();
                         return;
                     }
 
@@ -165,7 +162,7 @@ namespace ezmemo.ViewModel
                         return;
                     }
 
-                    UpdateFail();
+                    EventClose?.Invoke(this, EventArgs.Empty);
                 }
             }
             catch (Win32Exception ex) when (ex.NativeErrorCode == 1223)
