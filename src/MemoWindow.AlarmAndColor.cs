@@ -403,7 +403,7 @@ namespace ezmemo
 
             // 알람 시간 저장
             Memo.AlarmTime = TimeSelectorValue.Value;
-            MemoAlarmService.SetAlaramTriggerDate(Memo);
+            MemoAlarmService.SetAlarmTriggerDate(Memo);
 
             MemoHelper.UpdateMemo(Memo);
             var alarmType = Enum.TryParse<SubTypeEnum>(

@@ -255,7 +255,7 @@ namespace ezmemo
             }
         }
 
-        private void OnImageAddClick(object sender, RoutedEventArgs e)
+        private void OnImageSaveAsClick(object sender, RoutedEventArgs e)
         {
             if (!(sender is MenuItem menuItem) || !(menuItem.CommandParameter is ImagePreviewItem imageItem))
             {
@@ -336,7 +336,7 @@ namespace ezmemo
         {
             if (e.Key == Key.Enter || e.Key == Key.Return)
             {
-                btnPasswordPoup.PerformClick();
+                btnPasswordPopup.PerformClick();
                 e.Handled = true; // イベントの伝播を止める
             }
         }
@@ -418,15 +418,15 @@ namespace ezmemo
                                     img.Source = bmp;
                                     img.Tag = toggleState;
                                     btn.Tag = toggleState;
-                                    if (container.Parent is Paragraph paraphraph)
+                                    if (container.Parent is Paragraph paragraph)
                                     {
                                         if (toggleState == "checked")
                                         {
-                                            ApplyStrikethrough(paraphraph);
+                                            ApplyStrikethrough(paragraph);
                                         }
                                         else
                                         {
-                                            RemoveStrikethrough(paraphraph);
+                                            RemoveStrikethrough(paragraph);
                                         }
                                     }
                                     SaveContentChange();

@@ -26,7 +26,7 @@ public partial class MemoWindow : Window
     #region パスワード設定時のドラッグ移動処理
 
     // ---- ドラッグ移動処理 ----
-    private void PassworddPopup_MouseMove(object sender, MouseEventArgs e)
+    private void PasswordPopup_MouseMove(object sender, MouseEventArgs e)
     {
         if (_isDraggingPasswordPopup)
         {
@@ -333,11 +333,11 @@ public partial class MemoWindow : Window
             }), DispatcherPriority.Render);
         };
         _perimeterTimer.Start();
-        this.Closed -= MainWindow_Closed_StopPerimeter;
-        this.Closed += MainWindow_Closed_StopPerimeter;
+        this.Closed -= MemoWindow_Closed_StopPerimeter;
+        this.Closed += MemoWindow_Closed_StopPerimeter;
     }
 
-    private void MainWindow_Closed_StopPerimeter(object? sender, EventArgs e)
+    private void MemoWindow_Closed_StopPerimeter(object? sender, EventArgs e)
     {
         StopPerimeterRepeat();
     }

@@ -24,7 +24,7 @@ public class MemoAlarmService
     /// Right after an alarm is set: marks it not rung, and sets the last ring date so that AlarmAt
     /// gives today while today's alarm time is still ahead, else tomorrow.
     /// </summary>
-    public static void SetAlaramTriggerDate(MemoItem memo)
+    public static void SetAlarmTriggerDate(MemoItem memo)
     {
         var now = DateTime.Now;
         var today = DateOnly.FromDateTime(now);

@@ -33,11 +33,11 @@ namespace ezmemo.ViewModel
             set => SetProperty(ref versionCurrent, value);
         }
 
-        private string versionResent;
-        public string VersionResent
+        private string versionRecent;
+        public string VersionRecent
         {
-            get => versionResent;
-            set => SetProperty(ref versionResent, value);
+            get => versionRecent;
+            set => SetProperty(ref versionRecent, value);
         }
 
         private string updateDetail;
@@ -72,15 +72,15 @@ namespace ezmemo.ViewModel
         #endregion
 
         #region Constructor
-        public AlertUpdateViewModel(string versionCurrent, ResponseGetUpdatorModel resentUpdatorInfo)
+        public AlertUpdateViewModel(string versionCurrent, ResponseGetUpdatorModel recentUpdatorInfo)
         {
             this.UpdateCommand = new RelayCommand(Update);
             this.NextCommand = new RelayCommand(Next);
 
             VersionCurrent = versionCurrent;
-            VersionResent = resentUpdatorInfo.Latest_version;
+            VersionRecent = recentUpdatorInfo.Latest_version;
             // Reads the release notes keyed by the exact current culture name, such as en-US.
-            UpdateDetail = resentUpdatorInfo.Release_info[CultureInfo.CurrentCulture.Name].Release_content;
+            UpdateDetail = recentUpdatorInfo.Release_info[CultureInfo.CurrentCulture.Name].Release_content;
         }
 
         /// <summary>
@@ -89,9 +89,9 @@ namespace ezmemo.ViewModel
         /// </summary>
         private void UpdateLater(int days)
         {
-            var remilndFlag = RemindFlagHelper.GetRemindFlag();
-            remilndFlag.NextDisplayDate_ManualUpdate = DateTime.UtcNow.AddDays(days);
-            RemindFlagHelper.SaveRemindFlag(remilndFlag);
+            var remindFlag = RemindFlagHelper.GetRemindFlag();
+            remindFlag.NextDisplayDate_ManualUpdate = DateTime.UtcNow.AddDays(days);
+            RemindFlagHelper.SaveRemindFlag(remindFlag);
         }
         #endregion
 

@@ -49,12 +49,12 @@ public class AlarmTests : TempDatabase
     {
         var ahead = Alarm(AlarmTypeEnum.Once, TimeOnly.MaxValue);
         ahead.IsAlarmTriggered = true;
-        MemoAlarmService.SetAlaramTriggerDate(ahead);
+        MemoAlarmService.SetAlarmTriggerDate(ahead);
         Assert.False(ahead.IsAlarmTriggered);
         Assert.Equal(Today.ToDateTime(TimeOnly.MaxValue), ahead.AlarmAt);
 
         var passed = Alarm(AlarmTypeEnum.Daily, TimeOnly.MinValue);
-        MemoAlarmService.SetAlaramTriggerDate(passed);
+        MemoAlarmService.SetAlarmTriggerDate(passed);
         Assert.Equal(Today.AddDays(1).ToDateTime(TimeOnly.MinValue), passed.AlarmAt);
     }
 
