@@ -485,7 +485,6 @@ namespace ezmemo
                 PeriodStartDateTextBox.Text = $"{nowDateTime.Date:yyyy-MM-dd} ~ {nowDateTime.Date:yyyy-MM-dd}";
                 CustomCalendar.StartDate = CustomCalendar.EndDate = DateTime.Today;
                 AlarmInfoText.Text = "";
-                CustomCalendar.StartDate = CustomCalendar.EndDate = DateTime.Today;
             }
         }
 

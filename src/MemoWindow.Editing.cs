@@ -49,7 +49,7 @@ namespace ezmemo
         public MemoItem Memo;
         public int MemoId => Memo.Id;
         private ObservableCollection<ImagePreviewItem> _imageList = new();
-        private MemoWindow.MemoEventTracker _eventTracker;
+        private MemoEventTracker _eventTracker;
 
         /// <summary>
         /// 팔레트 팝업의 드래그 처리를 위한 초기 마우스 위치 저장 변수
@@ -483,7 +483,7 @@ namespace ezmemo
         {
             this.Opacity = e.NewValue;
 
-            // ✅ 로딩 중이거나 Memo 설정 전에는 저장하지 않도록 방어
+            // 로딩 중이거나 Memo 설정 전에는 저장하지 않도록 방어
             if (!this.IsLoaded) return;
 
             Memo.Opacity = e.NewValue;

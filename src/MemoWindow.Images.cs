@@ -73,14 +73,12 @@ namespace ezmemo
         {
             if (e.ClickCount == 2)
             {
-                var imageList = _imageList;
-
                 if (sender is System.Windows.Controls.Border border)
                 {
                     // 正しいバインド先を取得
                     if (border.DataContext is ImagePreviewItem clickedImage)
                     {
-                        var viewer = new ImageViewerWindow(imageList, clickedImage)
+                        var viewer = new ImageViewerWindow(_imageList, clickedImage)
                         {
                             Owner = this,
                             WindowStartupLocation = WindowStartupLocation.CenterOwner
@@ -243,10 +241,9 @@ namespace ezmemo
 
         private void ShowImageClick(object sender, RoutedEventArgs e)
         {
-            var imageList = _imageList;
             if ((sender as MenuItem)?.CommandParameter is ImagePreviewItem clickedImage)
             {
-                var viewer = new ImageViewerWindow(imageList, clickedImage)
+                var viewer = new ImageViewerWindow(_imageList, clickedImage)
                 {
                     Owner = this,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner

@@ -65,7 +65,7 @@ public partial class MemoWindow : Window
         var result = passwordWindow.ShowDialog();
         if (result == true)
         {
-            // ★ タイトルボックスに入力したタイトルを反映
+            // タイトルボックスに入力したタイトルを反映
             TitleBox.Text = passwordWindow.MemoTitle;
             Title = "ezMemo - " + passwordWindow.MemoTitle;
             // Lockoverlay の色を Memobody と同じにする
@@ -291,12 +291,7 @@ public partial class MemoWindow : Window
 
     private bool VerifyPassword(MemoItem memo, string inputPassword)
     {
-        bool isBool = false;
-        if (memo.PasswordHash == Utils.HashPassword(inputPassword))
-        {
-            isBool = true;
-        }
-        return isBool;
+        return memo.PasswordHash == Utils.HashPassword(inputPassword);
     }
 
     #region Windowが閉じられるまでふらめを走らせ続ける処理
@@ -305,7 +300,7 @@ public partial class MemoWindow : Window
         double thickness = 2, double inset = 0)
     {
         EffectCanvas.Visibility = Visibility.Visible;
-        var host = EffectCanvas ?? EffectCanvas;
+        var host = EffectCanvas;
         if (host is null) return;
         if (this.Visibility != Visibility.Visible) this.Show();
         if (this.WindowState == WindowState.Minimized) this.WindowState = WindowState.Normal;
@@ -347,7 +342,7 @@ public partial class MemoWindow : Window
         _perimeterTimer?.Stop();
         _perimeterTimer = null;
         _perimeterPlaying = false;
-        var host = EffectCanvas ?? EffectCanvas;
+        var host = EffectCanvas;
         if (host != null)
         {
             foreach (var li in host.Children.OfType<System.Windows.Shapes.Line>().ToArray())
@@ -546,7 +541,7 @@ public partial class MemoWindow : Window
     public TimeOnly? TimeSelectorValue
     {
         // DataBaseの値、文字列整形。
-        get => TryParseTimeSelectorTime(TimeSelectorTextBox.Text, out var t) ? t : (TimeOnly?)null;
+        get => TryParseTimeSelectorTime(TimeSelectorTextBox.Text, out var t) ? t : null;
         set => TimeSelectorTextBox.Text = value?.ToString("HH:mm") ?? "00:00";
     }
 

@@ -15,7 +15,7 @@ public class ImagePreviewItem {
     public double ThumbnailWidth { get; set; }
     public double ThumbnailHeight { get; set; }
 
-    // [추가] DB 및 편집 상태 관리용 필드
+    // DB 및 편집 상태 관리용 필드
     public int? ImageId { get; set; } // null이면 신규 이미지, 있으면 기존 이미지
     public byte[] RawData { get; set; } // 원본 바이너리 데이터
 }
